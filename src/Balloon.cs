@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Balloon : MonoBehaviour {
+	public Text textAsset;
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,166 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.Networking;
+using System.Text;
+using System;
+using UnityEngine.UI;
+
+public class FeedbackScreenItem : ScreenItem
+{
+    RectTransform rt;
+
+    public InputField if_name;
+    public InputField if_age;
+    public InputField if_body;
+    public GameObject submit_bt;
+    public SoundBank sb;
+
+    public RectTransform root;
+    Vector2 rootPos;
+    bool gotRoot = false;
+
+    void Start()
+    {
+        rt = this.GetComponent<RectTransform>();
+    }
+
+    public override float Height
+    {
+        get
+        {
+            if (this.rt == null)
+            {
+                return 0f;
+            }
+
+            return Mathf.Abs(this.rt.anchoredPosition.y) + this.rt.sizeDelta.y;
+        }
+    }
+
+    string escapeURL(string url)
+    {
+        return WWW.EscapeURL(url).Replace("+", "%20");
+    }
+
+    // send email
+    public void LegacySendEmail()
+    {
+        string email = "mystory@quizgame.example";
+
+        Dictionary<string, string> lss = new Dictionary<string, string>();
+        lss.Add("pt", "Descreva seu pior encontro...");
+        lss.Add("en", "Describe your worst date ever...");
+        lss.Add("es", "Describe tu peor cita..");
+        lss.Add("fr", "Décrivez votre pire rencard...");
+        string lsd = lss[GUtil.GetLang()];
+
+        Dictionary<string, string> tts = new Dictionary<string, string>();
+        tts.Add("pt", "Meu pior encontro");
+        tts.Add("en", "My worst date");
+        tts.Add("es", "Mi peor cita");
+        tts.Add("fr", "Mon pire rencard");
+        string tstd = tts[GUtil.GetLang()];
+
+        string subject = escapeURL("[C] " + tstd);
+        string body = escapeURL(lsd + "\n\n\n\n\n\n\n\n" + string.Format("V {0} | Lang: {1} ({2}) | D {3} | OS {4}",
+            Application.version, GUtil.GetLang(), Application.systemLanguage, SystemInfo.deviceModel, SystemInfo.operatingSystem
+            ));
+
+        Application.OpenURL("mailto:" + email + "?subject=" + subject + "&body=" + body);
+    }
+
+    public void Submit()
+    {
+        if(string.IsNullOrEmpty(if_body.text)) {
+            return;
+        }
+
+        sb.PlayEffect("click");
+
+        Feedback fb = new Feedback();
+        fb.email = "noreply@quizgame.example";
+        fb.name = this.if_name.text;
+        fb.title = "My worst date ever";
+        fb.body = string.Format("From: {0} {1}\n\nMessage:\n{2}\n\nVersion: {3}; Lang: {4}; Device: {5}; OS: {6}",
+            fb.name, this.if_age.text, this.if_body.text, Application.version, GUtil.GetLang(), SystemInfo.deviceModel, SystemInfo.operatingSystem);
+
+        StartCoroutine(Sendmail(fb));
+    }
+
+    IEnumerator Sendmail(object data)
+    {
+        this.submit_bt.SetActive(false);
+
+        string json = JsonUtility.ToJson(data);
+        Debug.Log(json);
+
+        UnityWebRequest wr = new UnityWebRequest("https://cloud.quizgame.example/api/v1/feedback", "POST");
+        byte[] bodyRaw = Encoding.UTF8.GetBytes(json);
+        UploadHandlerRaw uH = new UploadHandlerRaw(bodyRaw);
+        uH.contentType = "application/json;charset=UTF-8";
+        wr.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
+        wr.SetRequestHeader("X-API-KEY", "YOUR_API_KEY");
+        wr.uploadHandler = uH;
+
+        yield return wr.Send();
+
+        Debug.Log(wr.error);
+        Debug.Log(wr.responseCode);
+        Debug.Log(wr.isDone);
+        Debug.Log(wr.uploadedBytes);
+
+        if (wr.isError)
+        {
+            this.submit_bt.SetActive(true);
+            yield break;
+        }
+
+        PlayerPrefs.SetInt("sent_feedback0", 1);
+        this.sb.PlayEffect("success");
+        this.submit_bt.SetActive(true);
+        this.if_body.text = string.Empty;
+    }
+
+    public void KeyboardStarted(float lift)
+    {
+        if (!gotRoot)
+        {
+            rootPos = root.anchoredPosition;
+            gotRoot = true;
+        }
+
+        StartCoroutine(ArrangePos(lift));
+    }
+
+    public void KeyboardEnded()
+    {
+        sb.PlayEffect("click");
+        root.anchoredPosition = rootPos;
+    }
+
+    IEnumerator ArrangePos(float lift)
+    {
+        yield return null;
+
+        sb.PlayEffect("click");
+
+        Rect rekt = TouchScreenKeyboard.area;
+
+        root.anchoredPosition = new Vector2(rootPos.x, rootPos.y + rekt.max.y);
+
+        if (rekt.max.y < 1)
+        {
+            root.anchoredPosition = new Vector2(rootPos.x, rootPos.y + lift);
+        }
+    }
+}
+
+[Serializable]
+public class Feedback
+{
+    public string email;
+    public string name;
+    public string title;
+    public string body;
+}
