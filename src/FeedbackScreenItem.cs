@@ -15,6 +15,7 @@ public class FeedbackScreenItem : ScreenItem
     public InputField if_body;
     public GameObject submit_bt;
     public SoundBank sb;
+    public string feedbackAddress = "https://cloud.quizgame.example/api/v1/feedback";
 
     public RectTransform root;
     Vector2 rootPos;
@@ -95,7 +96,7 @@ public class FeedbackScreenItem : ScreenItem
         string json = JsonUtility.ToJson(data);
         Debug.Log(json);
 
-        UnityWebRequest wr = new UnityWebRequest("https://cloud.quizgame.example/api/v1/feedback", "POST");
+        UnityWebRequest wr = new UnityWebRequest(feedbackAddress, "POST");
         byte[] bodyRaw = Encoding.UTF8.GetBytes(json);
         UploadHandlerRaw uH = new UploadHandlerRaw(bodyRaw);
         uH.contentType = "application/json;charset=UTF-8";

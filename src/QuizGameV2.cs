@@ -116,7 +116,7 @@ public class QuizGameV2 : Yielder
                 return;
             }
 
-            if (panel.Kind == EpisodePanelType.History)
+            if (panel.Kind == EpisodeBundlePanel.PanelKind.Story)
             {
                 player.bundle.ShowPanel(player.currentPanel + 1);
                 player.currentPanel++;
@@ -269,7 +269,7 @@ public class QuizGameV2 : Yielder
             return;
         }
 
-        if (panel.Kind == EpisodePanelType.History)
+        if (panel.Kind == EpisodeBundlePanel.PanelKind.Story)
         {
             player.bundle.ShowPanel(player.currentPanel + 1);
             player.currentPanel++;

@@ -13,6 +13,7 @@ public class QuizMainMenu : Yielder
     private int noInternetCount;
 
     public string CQUIZVERSION = "4";
+    public string contentAddress = "https://content.example/episodes";
 
     void Awake()
     {
@@ -60,7 +61,7 @@ public class QuizMainMenu : Yielder
 	public void RetryConnection()
 	{
 		CloudQuiz.Client.Connect("YOUR_APP_ID",
-			"https://content.example/episodes",
+			contentAddress,
 			CQUIZVERSION,
 			GUtil.PersistentDataService);
 	}

@@ -1,0 +1,4 @@
+/*
+ * The callback that Yielder's timers run.
+ */
+public delegate void YielderFunc();
