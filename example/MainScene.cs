@@ -37,6 +37,15 @@ public static class MainScene
     static RectTransform Rt(Component c) { return (RectTransform)c.transform; }
     static RectTransform Rt(GameObject go) { return (RectTransform)go.transform; }
 
+    static GameObject Fill(GameObject go)
+    {
+        var rt = Rt(go);
+        rt.anchorMin = Vector2.zero;
+        rt.anchorMax = Vector2.one;
+        rt.sizeDelta = Vector2.zero;
+        return go;
+    }
+
     static void Stretch(Component c, float height)
     {
         var rt = Rt(c);
@@ -83,7 +92,7 @@ public static class MainScene
         Add<StartFlurry>("Analytics", root).androidKey = "ANDROID_KEY";
 
         // Loading screen.
-        var main = Make("MainMenu", root, typeof(CanvasGroup)).AddComponent<QuizMainMenu>();
+        var main = Fill(Make("MainMenu", root, typeof(CanvasGroup))).AddComponent<QuizMainMenu>();
         main.contentAddress = contentAddress;
         main.soundBank = sounds;
         main.loadingEpisodesObject = Label("Loading", main.transform, "Loading...").gameObject;
@@ -92,7 +101,7 @@ public static class MainScene
         main.noInternetCounter = Label("NoInternetCounter", main.noInternetObject.transform, "0");
 
         // Episode list.
-        var menuGo = Make("EpisodeMenu", root, typeof(CanvasGroup));
+        var menuGo = Fill(Make("EpisodeMenu", root, typeof(CanvasGroup)));
         menuGo.GetComponent<CanvasGroup>().alpha = 0;
         var menu = menuGo.AddComponent<SelectEpisodeMenu>();
         menu.soundBank = sounds;
@@ -179,7 +188,7 @@ public static class MainScene
 
     static void Settings(Transform root, SoundBank sounds)
     {
-        var go = Make("SettingsMenu", root, typeof(CanvasGroup));
+        var go = Fill(Make("SettingsMenu", root, typeof(CanvasGroup)));
         go.GetComponent<CanvasGroup>().alpha = 0;
         var settings = go.AddComponent<SettingsMenu>();
         var t = go.transform;
@@ -211,13 +220,13 @@ public static class MainScene
 
     static void Game(Transform root, SoundBank sounds)
     {
-        var go = Make("Game", root);
+        var go = Fill(Make("Game", root));
         var game = go.AddComponent<QuizGameV3>();
         var t = go.transform;
-        var story = Add<CanvasGroup>("Story", t);
-        var question = Add<CanvasGroup>("Question", t);
-        var response = Add<CanvasGroup>("Response", t);
-        var over = Add<CanvasGroup>("GameOver", t);
+        var story = Fill(Make("Story", t, typeof(CanvasGroup))).GetComponent<CanvasGroup>();
+        var question = Fill(Make("Question", t, typeof(CanvasGroup))).GetComponent<CanvasGroup>();
+        var response = Fill(Make("Response", t, typeof(CanvasGroup))).GetComponent<CanvasGroup>();
+        var over = Fill(Make("GameOver", t, typeof(CanvasGroup))).GetComponent<CanvasGroup>();
         var panels = new Dictionary<string, CanvasGroup> {
             { "Start", story }, { "IdleStory", story }, { "ResponseToStory", story }, { "StoryToQuestion", question },
             { "IdleQuestion", question }, { "QuestionToResponse", response }, { "IdleResponse", response }, { "GameOver", over }, { "Victory", over } };
@@ -259,7 +268,7 @@ public static class MainScene
             template.gameObject.SetActive(false);
         }
         game.questionGoButton = Btn("StoryForward", story.transform, null, null);
-        game.questionGoButton.AddComponent<CanvasGroup>();
+        game.questionGoButton.AddComponent<CanvasGroup>().alpha = 0;
         game.questionGoButton.GetComponent<Button>().onClick.AddListener(QuizGameV3.BtStoryForward);
 
         // The question panel.

@@ -287,6 +287,9 @@ public class QuizGameV2 : Yielder
         yield return null;
         animator.Play("Start");
         yield return new WaitForSeconds(.05f);
+        player = EpisodePlayer.FromEpisode(episode);
+        player.bundle = scrollItemTransform.GetComponentInChildren<EpisodeBundle>();
+        player.rootGameObject = player.bundle.gameObject;
         scrollerRT.offsetMin = Vector2.zero;
         AnimateCurrentPanel();
     }

@@ -63,7 +63,6 @@ public class LTDescr
         {
             if (repeat > 1) repeat--;
             passed = 0;
-            begun = false;
             return true;
         }
         if (onComplete != null) onComplete();

@@ -61,8 +61,9 @@ namespace UnityEngine
     public class WWW : IDisposable
     {
         readonly HttpCall call;
+        readonly string url;
 
-        public WWW(string url) { call = new HttpCall(url, "GET", null, new Dictionary<string, string>()); }
+        public WWW(string url) { this.url = url; call = new HttpCall(url, "GET", null, new Dictionary<string, string>()); }
 
         public bool isDone { get { return call.done; } }
         public string error
@@ -74,7 +75,7 @@ namespace UnityEngine
         public Dictionary<string, string> responseHeaders { get { return call.headers; } }
         public AssetBundle assetBundle { get { return null; } }
 
-        public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return new AudioClip { name = "clip" }; }
+        public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return new AudioClip { name = Path.GetFileName(url) }; }
 
         public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
 
