@@ -18,7 +18,6 @@ namespace SimpleJSON
         public virtual void Add(JSONNode item) { Add(string.Empty, item); }
 
         public virtual JSONArray AsArray { get { return this as JSONArray; } }
-        public virtual JSONClass AsObject { get { return this as JSONClass; } }
 
         public virtual int AsInt
         {
@@ -109,7 +108,6 @@ namespace SimpleJSON
     public class JSONLazyCreator : JSONNode
     {
         public override JSONArray AsArray { get { return new JSONArray(); } }
-        public override JSONClass AsObject { get { return new JSONClass(); } }
     }
 
     public static class JSON

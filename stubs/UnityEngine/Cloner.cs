@@ -54,7 +54,7 @@ namespace UnityEngine
             for (var t = src.GetType(); t != null && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(Fields))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) continue;
                     if (!IsEngineType(t) && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), map));
                 }
@@ -79,11 +79,11 @@ namespace UnityEngine
                 foreach (var item in (IList)v) list.Add(CopyValue(item, map));
                 return list;
             }
-            if (!type.IsValueType && !type.IsSerializable) return v;
+            if (!type.IsValueType && !type.IsDefined(typeof(SerializableAttribute), false)) return v;
             var copy = Activator.CreateInstance(type, true);
             for (var t = type; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
                 foreach (var f in t.GetFields(Fields))
-                    if (!f.IsNotSerialized && !f.IsInitOnly) f.SetValue(copy, CopyValue(f.GetValue(v), map));
+                    if (!f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly) f.SetValue(copy, CopyValue(f.GetValue(v), map));
             return copy;
         }
     }

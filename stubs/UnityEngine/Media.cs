@@ -26,7 +26,7 @@ namespace UnityEngine
         }
     }
 
-    public class Sprite : Object { public Texture2D texture; }
+    public class Sprite : Object { }
 
     public class Mesh : Object
     {
@@ -118,7 +118,5 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }

@@ -32,7 +32,6 @@ namespace UnityEngine.Events
         }
 
         public void AddListener(UnityAction call) { (listeners = listeners ?? new List<UnityAction>()).Add(call); }
-        public void RemoveListener(UnityAction call) { if (listeners != null) listeners.Remove(call); }
 
         public void Invoke()
         {
@@ -58,7 +57,6 @@ namespace UnityEngine.UI
 
     public class Graphic : UIBehaviour
     {
-        public Color color = Color.white;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public virtual void SetAllDirty() { }
     }
@@ -101,7 +99,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Selectable : UIBehaviour { public bool interactable = true; }
+    public class Selectable : UIBehaviour { }
 
     public class Button : Selectable
     {
