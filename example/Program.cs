@@ -136,9 +136,10 @@ public static class Program
         var animator = go.GetComponent<Animator>();
         var animation = go.GetComponent<Animation>();
         var layout = go.GetComponent<LayoutElement>();
-        if (text != null) what = "text \"" + text.text.Replace("\n", "\\n") + "\"";
+        var rect = t is RectTransform ? ((RectTransform)t).rect : new Rect();
+        if (text != null) what = string.Format("text \"{0}\" {1:0}x{2:0}", text.text.Replace("\n", "\\n"), rect.width, rect.height);
         else if (input != null) what = "input \"" + input.text + "\"";
-        else if (raw != null && raw.texture) what = string.Format("picture {0:0}x{1:0}", raw.rectTransform.rect.width * t.localScale.x, raw.rectTransform.rect.height * t.localScale.y);
+        else if (raw != null && raw.texture) what = string.Format("picture {0:0}x{1:0}", rect.width * t.localScale.x, rect.height * t.localScale.y);
         if (animator != null && animator.currentState != string.Empty) what = (what == null ? "" : what + " ") + "state " + animator.currentState;
         if (animation != null && animation.currentClip != null) what = (what == null ? "" : what + " ") + "animation " + animation.currentClip;
         if (layout != null) what = (what == null ? "" : what + " ") + "height " + layout.minHeight.ToString("0");

@@ -157,7 +157,7 @@ public class G07_Play
         var shown = h.WaitFor("StoryForward");
         Assert.True(early.Count(l => l.Contains("StoryPicture(Clone)")) < shown.Count(l => l.Contains("StoryPicture(Clone)")));
         Assert.Equal(3, shown.Count(l => l.Contains("StoryPicture(Clone): picture 720x540")));
-        Assert.NotNull(Line(shown, "StoryText(Clone)", "Pedro arrives at the restaurant with flowers."));
+        Assert.NotNull(Line(shown, "StoryText(Clone)", "Pedro arrives at the restaurant with flowers.\" 720x90"));
         Assert.NotNull(Line(shown, "GameTitle", "The First Date"));
         Assert.NotNull(Line(shown, "PanelIndicator", "1/2"));
         Assert.Equal(2, shown.Count(l => l.Contains("Heart") && l.Contains("animation Idle")));

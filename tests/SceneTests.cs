@@ -24,7 +24,7 @@ public class H02_TopQuestionShower
     public void ShowsTheBannerThenFadesItAndRestarts()
     {
         using var h = new Host(null, "--offline");
-        Assert.EndsWith("\"Answer before the time runs out!\"", Line(h.Show("send TopQuestion ShowTextTemp", "wait 0.2"), "TopQuestionText"));
+        Assert.Contains("\"Answer before the time runs out!\"", Line(h.Show("send TopQuestion ShowTextTemp", "wait 0.2"), "TopQuestionText"));
         Assert.NotNull(Line(h.Show("wait 4", "send TopQuestion ShowTextTemp", "wait 3"), "TopQuestionText"));
         Assert.Contains("alpha", Line(h.Show("wait 2.5"), "TopQuestionText"));
         Assert.Null(Line(h.Show("wait 1"), "TopQuestionText"));
