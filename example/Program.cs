@@ -5,8 +5,6 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,7 +23,7 @@ public static class Program
             else if (args[i] == "--offline") offline = true;
         }
 
-        string address = offline ? "http://127.0.0.1:" + FreePort() : new Stubs.ContentServer(content).Start();
+        string address = offline ? "http://127.0.0.1:" + Stubs.ContentServer.FreePort() : new Stubs.ContentServer(content).Start();
         Directory.CreateDirectory(data);
         Application.persistentDataPath = Path.GetFullPath(data);
         Application.dataPath = AppContext.BaseDirectory.TrimEnd('/');
@@ -36,15 +34,6 @@ public static class Program
         MainScene.Build(address, address + "/api/v1/feedback");
         Run();
         Environment.Exit(0);
-    }
-
-    static int FreePort()
-    {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
     }
 
     static void Run()

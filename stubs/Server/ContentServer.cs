@@ -19,13 +19,19 @@ namespace Stubs
             root = Path.GetFullPath(folder);
         }
 
-        public string Start()
+        /// <summary>A 127.0.0.1 port where nothing listens now.</summary>
+        public static int FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            string address = "http://127.0.0.1:" + port;
+            return port;
+        }
+
+        public string Start()
+        {
+            string address = "http://127.0.0.1:" + FreePort();
             listener = new HttpListener();
             listener.Prefixes.Add(address + "/");
             listener.Start();
