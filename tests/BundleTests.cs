@@ -180,20 +180,30 @@ public class BundleTests
 	}
 
 	[Fact]
-	public void L7_LoadPepesodeLogsFailureErrorAndAddress()
+	public void L7_LoadPepesodeLogsFailureAndEndsOnAReachableAddress()
 	{
-		const string url = "http://127.0.0.1:9/x";
+		using var server = new Stubs.ContentServer(Path.Combine(AppContext.BaseDirectory, "content"));
+		string good = server.Start() + "/media/ep2/cover.png", bad = "http://127.0.0.1:" + Stubs.ContentServer.FreePort() + "/x";
 		var (old, sw) = (Console.Out, new StringWriter());
 		Console.SetOut(sw);
 		try
 		{
-			Add<Yielder>("Host").StartCoroutine(TestFunctions.LoadPepesode(url, null));
-			for (int n = 0; n < 500 && !sw.ToString().Contains(url); n++) { Thread.Sleep(10); Engine.Step(0.01f); }
+			foreach (var url in new[] { good, bad })
+			{
+				Add<Yielder>("Host").StartCoroutine(Load(url));
+				for (int n = 0; n < 500 && !sw.ToString().Contains("ended " + url) && !sw.ToString().Contains("Exception"); n++) { Thread.Sleep(10); Engine.Step(0.01f); }
+			}
 		}
 		finally { Console.SetOut(old); }
 		var lines = sw.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToList();
-		int i = lines.IndexOf("could not load pepesode");
-		Assert.True(i >= 0 && lines[i + 1] != "" && lines[i + 1] != url);
-		Assert.Equal(url, lines[i + 2]);
+		Assert.Equal(new[] { "ended " + good, "could not load pepesode" }, lines.Take(2));
+		Assert.True(lines[2] != "" && lines[2] != bad);
+		Assert.Equal(new[] { bad, "ended " + bad }, lines.Skip(3).Take(2));
+	}
+
+	static System.Collections.IEnumerator Load(string url)
+	{
+		yield return TestFunctions.LoadPepesode(url, null);
+		Console.WriteLine("ended " + url);
 	}
 }

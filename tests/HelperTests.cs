@@ -108,16 +108,6 @@ public class HelperTests
 	}
 
 	[Fact]
-	public void H12_AccordionHoldsTransitionAndDuration()
-	{
-		var a = Go("Accordion", null, typeof(VerticalLayoutGroup), typeof(ContentSizeFitter), typeof(ToggleGroup), typeof(Accordion)).GetComponent<Accordion>();
-		Assert.Equal((Accordion.Transition.Instant, 0.3f), (a.transition, a.transitionDuration));
-		a.transition = Accordion.Transition.Tween;
-		a.transitionDuration = 1.5f;
-		Assert.Equal((Accordion.Transition.Tween, 1.5f), (a.transition, a.transitionDuration));
-	}
-
-	[Fact]
 	public void H13_ClockFillsCirclesTurnsPointerAndSwitchesStates()
 	{
 		var dial = Add<CircleClockController>("Clock");

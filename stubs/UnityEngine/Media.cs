@@ -110,6 +110,7 @@ namespace UnityEngine
         public bool Play(string animation) { currentClip = animation; return true; }
     }
 
+    /// <summary>The engine's asset-bundle format is not rebuilt: a fetched bundle holds no assets.</summary>
     public class AssetBundle : Object
     {
         public T LoadAsset<T>(string name) where T : Object { return null; }

@@ -73,7 +73,7 @@ namespace UnityEngine
         public byte[] bytes { get { return call.bytes; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(call.bytes); } }
         public Dictionary<string, string> responseHeaders { get { return call.headers; } }
-        public AssetBundle assetBundle { get { return null; } }
+        public AssetBundle assetBundle { get { return call.done && error == null ? new AssetBundle { name = Path.GetFileName(url) } : null; } }
 
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return new AudioClip { name = Path.GetFileName(url) }; }
 
