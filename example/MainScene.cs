@@ -249,10 +249,7 @@ public static class MainScene
         game.timeUpAudioSource.clip = new AudioClip { name = "time_up" };
 
         // The story panel: pictures and texts are copied from the templates into the scroll item.
-        game.scrollerRT = Add<ScrollRect>("Scroller", story.transform).GetComponent<RectTransform>();
-        game.scrollerRT.anchorMin = Vector2.zero;
-        game.scrollerRT.anchorMax = Vector2.one;
-        game.scrollerRT.sizeDelta = Vector2.zero;
+        game.scrollerRT = Rt(Fill(Make("Scroller", story.transform, typeof(ScrollRect))));
         game.scrollItemTransform = Rt(Make("ScrollItem", game.scrollerRT));
         Stretch(game.scrollItemTransform, 0);
         game.imageTemplate = Add<ImageHodor>("StoryPicture", game.scrollItemTransform);

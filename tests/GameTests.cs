@@ -69,7 +69,7 @@ public class G03_EpisodeList
         Assert.Equal(2, shown.Count(l => l.Contains("/Download: text \"Download\"")));
         Assert.NotNull(Line(shown, "ComingSoonDate", "3/15/2027"));
         Assert.NotNull(Line(shown, "Feedback/Message"));
-        var info = Path.Combine(content, "cquiz/out/YOUR_APP_ID/4/project_info.json");
+        var info = ProjectInfo(content);
         File.WriteAllText(info, File.ReadAllText(info).Replace("\"en\":\"Settings\"", "\"en\":\"Options\""));
         h.Do("wait 15");
         Assert.NotNull(Line(h.WaitFor("/Title", "The First Date", 5), "Count"));
@@ -119,7 +119,7 @@ public class G05_Download
         using (var db = new SQLiteConnection(Path.Combine(data, "db.db")))
             Assert.Equal(1, db.ExecuteScalar<int>("select count(*) from asset_refs where web_path = ?", "media/ep1/q1_story1.png"));
         var content = Content();
-        var info = Path.Combine(content, "cquiz/out/YOUR_APP_ID/4/project_info.json");
+        var info = ProjectInfo(content);
         File.WriteAllText(info, File.ReadAllText(info).Replace("\"version\":\"1\"", "\"version\":\"2\""));
         using (var h = new Host(data, "--content", content))
         {
@@ -406,7 +406,7 @@ public class G18_Resume
         h.WaitFor("Count");
         h.Do("send EpisodeMenu OnApplicationPause false", "wait 1");
         Assert.DoesNotContain("new update available!", h.Log);
-        var info = Path.Combine(content, "cquiz/out/YOUR_APP_ID/4/project_info.json");
+        var info = ProjectInfo(content);
         File.AppendAllText(info, " ");
         h.Do("send EpisodeMenu OnApplicationPause true", "wait 1");
         Assert.DoesNotContain("new update available!", h.Log);

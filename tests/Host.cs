@@ -35,6 +35,9 @@ public sealed class Host : IDisposable
     /// <summary>A copy of the stand-in server's content.</summary>
     public static string Content() => Copy(Path.Combine(AppContext.BaseDirectory, "content"));
 
+    /// <summary>The catalogue file in a copy of the content.</summary>
+    public static string ProjectInfo(string content) => Path.Combine(content, "cquiz/out/YOUR_APP_ID/4/project_info.json");
+
     static string Copy(string from)
     {
         var to = NewFolder();

@@ -56,6 +56,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Sends OnDisable to a behaviour that had OnEnable.</summary>
+        internal static void Disable(Behaviour b)
+        {
+            if (!b.enabledCalled) return;
+            b.enabledCalled = false;
+            Send(b, "OnDisable");
+        }
+
         internal static void Activate(GameObject go)
         {
             foreach (var c in go.components.ToArray())
@@ -70,7 +78,7 @@ namespace UnityEngine
                 if (child.gameObject.activeSelf) Deactivate(child.gameObject);
             foreach (var b in go.components.OfType<Behaviour>().ToArray())
             {
-                if (b.enabledCalled) { b.enabledCalled = false; Send(b, "OnDisable"); }
+                Disable(b);
                 var mb = b as MonoBehaviour;
                 if (mb != null) mb.StopAllCoroutines();
             }
@@ -136,7 +144,6 @@ namespace UnityEngine
 
         bool Ready()
         {
-            if (wait == null) return Time.frameCount > waitFrame;
             if (wait is WaitForSeconds) return Time.time >= resumeAt;
             if (wait is WWW) return ((WWW)wait).isDone;
             if (wait is AsyncOperation) return ((AsyncOperation)wait).isDone;

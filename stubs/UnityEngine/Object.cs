@@ -109,7 +109,7 @@ namespace UnityEngine
         internal void RemoveComponent(Component c)
         {
             var b = c as Behaviour;
-            if (b != null && b.enabledCalled) { b.enabledCalled = false; Engine.Send(b, "OnDisable"); }
+            if (b != null) Engine.Disable(b);
             if (c.awoken) Engine.Send(c, "OnDestroy");
             var mb = c as MonoBehaviour;
             if (mb != null) mb.StopAllCoroutines();
@@ -191,7 +191,7 @@ namespace UnityEngine
                 if (_enabled == value) return;
                 _enabled = value;
                 if (value && gameObject.activeInHierarchy) Engine.Wake(this);
-                else if (!value && enabledCalled) { enabledCalled = false; Engine.Send(this, "OnDisable"); }
+                else if (!value) Engine.Disable(this);
             }
         }
         public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
