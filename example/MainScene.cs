@@ -183,6 +183,8 @@ public static class MainScene
         form.if_body = Add<InputField>("Message", form.transform);
         form.submit_bt = Btn("Submit", form.transform, form, "Submit");
         Btn("Email", form.transform, form, "LegacySendEmail");
+        // Hidden until the list shows it to a player who has sent none.
+        form.gameObject.SetActive(false);
         return form;
     }
 

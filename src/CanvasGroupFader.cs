@@ -19,6 +19,16 @@ public class CanvasGroupFader : MonoBehaviour
         StartCoroutine("TweenRoutine");
 	}
 	private bool reverse;
+    private bool stopped;
+
+    void OnEnable()
+    {
+        // A chain that ended while the object was inactive starts again here.
+        if (!stopped) return;
+        stopped = false;
+        StartCoroutine("TweenRoutine");
+    }
+
     private IEnumerator TweenRoutine()
     {
         float from = Min;
@@ -36,11 +46,10 @@ public class CanvasGroupFader : MonoBehaviour
             // we could use a system of having all related tweens have the same identifier (other than -1),
             // and then using LeanTween.cancel, but that kind of defeats the purpose of using one of the
             // async extensions, since that affects any/all running tweens of the specified identifier
-            if (!gameObject.activeInHierarchy)
+            stopped = !gameObject.activeInHierarchy;
+            if (stopped)
                 return; // hack to avoid errors on exit
 
-            // Start runs only once, so after the inactive check returns, the pulsing never resumes
-            // on its own.
             StartCoroutine("TweenRoutine");
         });
 

@@ -34,6 +34,7 @@ public class DataService
             while (!loadDB.isDone) { }
             // then save to Application.persistentDataPath
             File.WriteAllBytes(dbPath, loadDB.bytes);
+            loadDB.Dispose();
             Debug.Log("Database written");
         }
         string fullFilepath = dbPath;

@@ -111,11 +111,13 @@ public class FeedbackScreenItem : ScreenItem
         Debug.Log(wr.isDone);
         Debug.Log(wr.uploadedBytes);
 
-        if (wr.isError)
+        if (wr.isError || wr.responseCode >= 400)
         {
+            wr.Dispose();
             this.submit_bt.SetActive(true);
             yield break;
         }
+        wr.Dispose();
 
         PlayerPrefs.SetInt("sent_feedback0", 1);
         this.sb.PlayEffect("success");

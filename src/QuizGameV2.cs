@@ -130,6 +130,8 @@ public class QuizGameV2 : Yielder
                 answerGoButton.SetActive(false);
 
                 var qPanel = panel.GetPanelForLang("pt");
+                for (int i = 0; i < answerButtons.Length; ++i)
+                    answerButtons[i].gameObject.SetActive(i < qPanel.Answers.Length);
                 for (int i = 0; i < qPanel.Answers.Length && i < answerButtons.Length; ++i)
                 {
                     answerButtons[i].answerText.text = qPanel.Answers[i].Text;
@@ -266,6 +268,7 @@ public class QuizGameV2 : Yielder
         if (panel == null)
         {
             Debug.Log("ENDED 2!");
+            BtGameOverExit();
             return;
         }
 

@@ -212,7 +212,8 @@ public class QuizGameV3 : Yielder {
                 questionImage.texture = qimg;
                 clearTextureStack.Push(qimg);
                 questionImage.SetNativeSize();
-                questionImage.transform.localScale = GUtil.GetScale(questionImage.texture.width);
+                if(questionImage.texture != null)
+                    questionImage.transform.localScale = GUtil.GetScale(questionImage.texture.width);
 
                 clockTime = clockStartTime;
                 lastClockState = 0;
@@ -327,7 +328,8 @@ public class QuizGameV3 : Yielder {
         lastResponseTexture = GetResponseTexture();
         responseImage.texture = lastResponseTexture;
         responseImage.SetNativeSize();
-        responseImage.transform.localScale = GUtil.GetScale(responseImage.texture.width); 
+        if(responseImage.texture != null)
+            responseImage.transform.localScale = GUtil.GetScale(responseImage.texture.width); 
 
         responseText.text = GetResponseText();
 
@@ -408,7 +410,8 @@ public class QuizGameV3 : Yielder {
             gameOverImage.texture = gotx;
             clearTextureStack.Push(gotx);
             gameOverImage.SetNativeSize();
-            gameOverImage.transform.localScale = GUtil.GetScale(gameOverImage.texture.width);
+            if(gameOverImage.texture != null)
+                gameOverImage.transform.localScale = GUtil.GetScale(gameOverImage.texture.width);
             gameOverText.text = GetGameOverText();
             gameOverTitleText.text = Client.GetText("GAME OVER", GUtil.GetLang(), "GAME OVER");
             animator.Play("GameOver");
@@ -425,7 +428,8 @@ public class QuizGameV3 : Yielder {
             gameOverImage.texture = vtx;
             clearTextureStack.Push(vtx);
             gameOverImage.SetNativeSize();
-            gameOverImage.transform.localScale = GUtil.GetScale(gameOverImage.texture.width);
+            if(gameOverImage.texture != null)
+                gameOverImage.transform.localScale = GUtil.GetScale(gameOverImage.texture.width);
             gameOverText.text = GetVictoryText();
             gameOverTitleText.text = Client.CurrentProjectInfo.GetDictKey(GUtil.GetLang(), "SUCESSO");
             animator.Play("Victory");
@@ -553,6 +557,7 @@ public class QuizGameV3 : Yielder {
         var curPanel = player.currentPanel;
         var question = episode.Questions[curPanel];
         var assetType = question.Answers[GUtil.GetLang()][player.currentAnswerIndex].ReactionAsset;
+        if(assetType == null) return null;
         var texRef = assetType.Value;
         var assetRef = Client.GetAssetRefByURL(texRef);
         if(assetRef == null) return null;
@@ -709,6 +714,7 @@ public class QuizGameV3 : Yielder {
                     Debug.Log(www.error);
                     Debug.Log(www.bytes.Length);
                     var aclip = www.GetAudioClip(false, false, AudioType.WAV);
+                    www.Dispose();
 
                     lastAnimatableAudioClip = aclip;
                     currentPanelObjects.Add(aclip);
@@ -810,7 +816,8 @@ public class QuizGameV3 : Yielder {
                 gameOverImage.texture = gotx;
                 clearTextureStack.Push(gotx);
                 gameOverImage.SetNativeSize();
-                gameOverImage.transform.localScale = GUtil.GetScale(gameOverImage.texture.width);
+                if(gameOverImage.texture != null)
+                    gameOverImage.transform.localScale = GUtil.GetScale(gameOverImage.texture.width);
                 gameOverText.text = GetTimeoutText();
                 gameOverTitleText.text = "GAME OVER";
 

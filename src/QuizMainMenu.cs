@@ -54,7 +54,6 @@ public class QuizMainMenu : Yielder
 
         ChartboostSDK.Chartboost.didCloseInterstitial +=ChartboostDidClose;
         ChartboostSDK.Chartboost.didDismissInterstitial +=ChartboostDidClose;
-        ChartboostSDK.Chartboost.didCacheInterstitial +=ChartboostDidLoad;
         ChartboostSDK.Chartboost.didDisplayInterstitial +=ChartboostDidLoad;
 	}
 

@@ -107,8 +107,11 @@ public class SelectEpisodeMenu : Yielder
         int watched = GUtil.EpisodesPlayed;
         episodeCountText.text = string.Format("{0}/{1}", watched, eps.Length);
 
-        feedbacker.gameObject.SetActive(true);
-        feedbacker.GetComponent<RectTransform>().SetAsLastSibling();
+        if (PlayerPrefs.GetInt("sent_feedback0") != 1)
+        {
+            feedbacker.gameObject.SetActive(true);
+            feedbacker.GetComponent<RectTransform>().SetAsLastSibling();
+        }
 
         rateUs.R8();
         yield return new WaitForSeconds(0.25f);

@@ -15,11 +15,14 @@ public static class TestFunctions
 			Debug.Log("could not load pepesode");
             Debug.Log(www.error);
             Debug.Log(wwwpath);
+            www.Dispose();
 			yield break;
 		}
 		
         AssetBundle assets = www.assetBundle;
 
         GameObject go = assets.LoadAsset<GameObject>("Episode1");
+        assets.Unload(false);
+        www.Dispose();
     }
 }

@@ -132,6 +132,17 @@ public class BundleTests
 		Assert.True(b == null && !g.gameObject.activeSelf);
 		Assert.Equal((true, 1f, GUtil.MusicOn), (menu.gameObject.activeSelf, menu.alpha, sb.IsPlayingMusic));
 
+		play("SQ");
+		foreach (var d in b.panels[1].panelData) d.Answers = d.Answers.Take(2).ToArray();
+		Run(1);
+		Fwd(b.panels[0]);
+		Assert.Equal(new[] { true, true, false }, g.answerButtons.Select(a => a.gameObject.activeSelf));
+		Run(2);
+		QuizGameV2.BtAnswerSelect(0); g.BtGoAnswer();
+		Run(2);
+		g.BtResponse();
+		Assert.True(b == null && !g.gameObject.activeSelf);
+
 		play("SQSQ");
 		Run(1);
 		Fwd(b.panels[0]);

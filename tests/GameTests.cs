@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using SQLite;
 using static Host;
 
@@ -27,6 +28,11 @@ public class G01_StartUp
             Assert.DoesNotContain("Database written", again.Log);
             Assert.Contains("project_info md5 is the same. skipping download...", again.Log);
         }
+        var content = Content();
+        var info = ProjectInfo(content);
+        File.WriteAllText(info, File.ReadAllText(info).Replace("media/ep2/cover.png", "media/ep1/cover.png"));
+        using (var shared = new Host(null, "--content", content))
+            Assert.NotNull(Line(shared.WaitFor("Count", "0/3"), "Count", "0/3"));
     }
 }
 
@@ -70,11 +76,16 @@ public class G03_EpisodeList
         Assert.NotNull(Line(shown, "ComingSoonDate", "3/15/2027"));
         Assert.NotNull(Line(shown, "Feedback/Message"));
         var info = ProjectInfo(content);
-        File.WriteAllText(info, File.ReadAllText(info).Replace("\"en\":\"Settings\"", "\"en\":\"Options\""));
+        var catalogue = JsonNode.Parse(File.ReadAllText(info).Replace("\"en\":\"Settings\"", "\"en\":\"Options\""));
+        var fourth = catalogue["episodes"][2].DeepClone();
+        fourth["id"] = "4";
+        catalogue["episodes"].AsArray().Add(fourth);
+        File.WriteAllText(info, catalogue.ToJsonString());
         h.Do("wait 15");
         Assert.NotNull(Line(h.WaitFor("/Title", "The First Date", 5), "Count"));
         Assert.Contains("project info updated!", h.Log);
         Assert.NotNull(Line(h.Show("tap Settings", "wait 0.5"), "SettingsTitle", "Options"));
+        Assert.NotNull(Line(h.Show("tap Back", "wait 1.5"), "Count", "0/4"));
     }
 }
 
@@ -181,6 +192,11 @@ public class G08_Question
         Assert.NotNull(Line(shown, "Bomb"));
         Assert.NotNull(Line(shown, "Stopwatch"));
         Assert.NotNull(Line(h.Show("wait 8"), "Clock", "state alert1"));
+        using var bare = AtQuestion(WithBareEpisode());
+        shown = bare.Show("wait 1");
+        Assert.NotNull(Line(shown, "QuestionText", "What should Ana say?"));
+        Assert.Null(Line(shown, "QuestionPicture"));
+        Assert.True(int.Parse(Line(shown, "ClockText").Split('"')[1]) < 30);
     }
 }
 
@@ -236,6 +252,29 @@ public class G10_Continue
             Assert.NotNull(Line(shown, "Count", "1/3"));
             Assert.Single(shown, l => l.Contains("/Played: text \"Played\""));
         }
+        using (var h = AtQuestion(WithBareEpisode()))
+        {
+            h.Answer("allergic");
+            var shown = h.Show("tap Confirm", "wait 1");
+            Assert.NotNull(Line(shown, "ReactionText", "Ana sneezes all night."));
+            Assert.Null(Line(shown, "ReactionPicture"));
+            Assert.Equal(2, shown.Count(l => l.Contains("Heart") && l.Contains("animation Dying")));
+            shown = h.Show("tap Continue", "wait 0.5");
+            Assert.NotNull(Line(shown, "EndText", "Pedro went home alone."));
+            Assert.Null(Line(shown, "EndPicture"));
+        }
+        using (var h = AtQuestion(WithBareEpisode()))
+        {
+            h.Answer("lovely");
+            h.Do("tap Confirm", "wait 1", "tap Continue", "wait 3");
+            h.WaitFor("StoryForward");
+            h.Do("tap StoryForward");
+            h.WaitFor("Game", "state IdleQuestion");
+            h.Answer("same dish");
+            var shown = h.Show("tap Confirm", "wait 1", "tap Continue", "wait 0.5");
+            Assert.NotNull(Line(shown, "EndText", "Pedro asks for a second date!"));
+            Assert.Null(Line(shown, "EndPicture"));
+        }
     }
 }
 
@@ -262,6 +301,7 @@ public class G12_TimeOut
     [Fact]
     public void EndsTheGameWhenTheClockRunsOut()
     {
+        using var bare = AtQuestion(WithBareEpisode());
         using var h = AtQuestion();
         var shown = h.Show("wait 26.5");
         Assert.NotNull(Line(shown, "FullscreenClockText"));
@@ -271,6 +311,9 @@ public class G12_TimeOut
         Assert.NotNull(Line(shown, "Game", "state GameOver"));
         Assert.NotNull(Line(shown, "EndText", "Ana took too long to answer."));
         Assert.Equal(2, shown.Count(l => l.Contains("Heart") && l.Contains("animation Dying")));
+        shown = bare.Show();
+        Assert.NotNull(Line(shown, "EndText", "Ana took too long to answer."));
+        Assert.Null(Line(shown, "EndPicture"));
     }
 }
 
@@ -335,8 +378,10 @@ public class G15_Feedback
     [Fact]
     public void PostsTheFormAndOpensTheEmailVariant()
     {
+        string data;
         using (var h = new Host())
         {
+            data = h.Data;
             h.WaitFor("Submit");
             h.Do("tap Submit", "wait 0.5");
             Assert.DoesNotContain(h.Log, l => l.StartsWith("[server]"));
@@ -353,6 +398,8 @@ public class G15_Feedback
             h.Do("tap Email");
             Assert.Contains("[open] mailto:mystory@quizgame.example?subject=%5BC%5D%20My%20worst%20date&body=Describe%20your%20worst%20date%20ever...", h.Log.Last());
         }
+        using (var h = new Host(data))
+            Assert.Null(Line(h.WaitFor("Count", "0/3"), "Submit"));
         using (var h = new Host(WithEpisode(), "--offline"))
         {
             h.WaitFor("Submit");

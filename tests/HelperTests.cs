@@ -179,4 +179,18 @@ public class HelperTests
 		form.SendMessage("KeyboardEnded");
 		Assert.Equal(-100f, form.root.anchoredPosition.y);
 	}
+
+	[Fact]
+	public void G15_AFormTheServerRejectsIsKeptAndNotMarkedSent()
+	{
+		using var server = new Stubs.ContentServer(Path.Combine(AppContext.BaseDirectory, "content"));
+		var form = Add<FeedbackScreenItem>("Feedback");
+		form.sb = Bank("click", "success");
+		form.feedbackAddress = server.Start() + "/api/v1/missing";
+		(form.if_name, form.if_age, form.if_body, form.submit_bt) = (Add<InputField>("Name"), Add<InputField>("Age"), Add<InputField>("Message"), Go("Submit"));
+		form.if_body.text = "Hello";
+		form.Submit();
+		for (int n = 0; n < 500 && !form.submit_bt.activeSelf; n++) { Thread.Sleep(10); Engine.Step(0.01f); }
+		Assert.Equal((true, "Hello", 0), (form.submit_bt.activeSelf, form.if_body.text, PlayerPrefs.GetInt("sent_feedback0")));
+	}
 }

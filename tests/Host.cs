@@ -1,15 +1,34 @@
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Text.Json.Nodes;
 
 /// <summary>Runs the host program as a player does: commands in, printed lines out.</summary>
 public sealed class Host : IDisposable
 {
-    static readonly Lazy<string> downloaded = new(() =>
+    static readonly Lazy<string> downloaded = new(() => Download(Content()));
+    static readonly Lazy<string> bare = new(() => Download(BareContent()));
+
+    static string Download(string content)
     {
         var data = NewFolder();
-        using (var h = new Host(data)) { h.WaitFor("Download"); h.Do("tap Download 1"); h.WaitFor("Play"); h.Do("wait 1"); }
+        using (var h = new Host(data, "--content", content)) { h.WaitFor("Download"); h.Do("tap Download 1"); h.WaitFor("Play"); h.Do("wait 1"); }
         return data;
-    });
+    }
+
+    /// <summary>The content with episode 1's first question, reactions and ends stripped of pictures.</summary>
+    static string BareContent()
+    {
+        var content = Content();
+        var file = Path.Combine(content, "cquiz/out/YOUR_APP_ID/4/ep_1.json");
+        var ep = JsonNode.Parse(File.ReadAllText(file));
+        var q = ep["questions"][0];
+        foreach (var list in q["assets"].AsObject().Concat(ep["game_over"].AsObject()).Concat(ep["victory"].AsObject()))
+            list.Value.AsArray().RemoveAll(a => (string)a["type"] == "image");
+        foreach (var answers in q["answers"].AsObject())
+            foreach (var a in answers.Value.AsArray()) a.AsObject().Remove("reaction_asset");
+        File.WriteAllText(file, ep.ToJsonString());
+        return content;
+    }
 
     readonly Process process;
     readonly BlockingCollection<string> lines = new();
@@ -31,6 +50,9 @@ public sealed class Host : IDisposable
 
     /// <summary>A copy of a data folder where episode 1 is downloaded.</summary>
     public static string WithEpisode() => Copy(downloaded.Value);
+
+    /// <summary>A copy of a data folder where the picture-less episode 1 of BareContent is downloaded.</summary>
+    public static string WithBareEpisode() => Copy(bare.Value);
 
     /// <summary>A copy of the stand-in server's content.</summary>
     public static string Content() => Copy(Path.Combine(AppContext.BaseDirectory, "content"));
@@ -84,9 +106,9 @@ public sealed class Host : IDisposable
     }
 
     /// <summary>Starts episode 1 and goes on to its first question.</summary>
-    public static Host AtQuestion()
+    public static Host AtQuestion(string data = null)
     {
-        var h = new Host(WithEpisode());
+        var h = new Host(data ?? WithEpisode());
         h.WaitFor("Play");
         h.Do("tap Play 1");
         h.WaitFor("StoryForward");

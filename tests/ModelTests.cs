@@ -87,6 +87,8 @@ public class ModelTests
         Assert.Equal(0f, e.ImagesDownloadedPct);
         Touch(u[1]); Touch(u[3]);
         Assert.Equal(0.4f, e.ImagesDownloadedPct, 4);
+        var noReaction = Episode.FromJSON(J("{'questions':[{'answers':{'pt':[{'asset':{'type':'image','value':'" + u[1] + "'}}]}}]}"));
+        Assert.Equal(1f, noReaction.ImagesDownloadedPct);
     }
 
     [Fact]

@@ -138,6 +138,10 @@ namespace CloudQuiz {
 
 			string pstr = www.text;
 			projectInfo = ProjectInfo.FromJSON (JSON.Parse (pstr));
+			foreach (EpisodeInfo ei in projectInfo.Episodes) {
+				if (!episodeDownloaders.ContainsKey (ei.Id))
+					episodeDownloaders.Add (ei.Id, new EpisodeDownloader (assetRefs, ei));
+			}
 			PlayerPrefs.SetString ("_" + Id + "_project_info", pstr);
 			PlayerPrefs.SetString ("project_info.json.md5", www.responseHeaders ["ETag"]);
 
@@ -223,6 +227,7 @@ namespace CloudQuiz {
 			yield return hr.Send ();
 
 			if (hr.isError) {
+				hr.Dispose ();
 
 				if (!PlayerPrefs.HasKey ("_" + Id + "_project_info")) {
 					CQuizEventArgs evt = new CQuizEventArgs ();
@@ -243,6 +248,7 @@ namespace CloudQuiz {
 			} else {
 
 				string etag = hr.GetResponseHeader ("ETag");
+				hr.Dispose ();
 
 				if (project_info_md5 == etag) {
 					Debug.Log ("project_info md5 is the same. skipping download...");
@@ -405,7 +411,7 @@ namespace CloudQuiz {
 
 			AssetRef cover = Client.GetAssetRefByURL (coverurl);
 
-			if (cover == null) {
+			if (cover == null && !assetRefs.Refs.TryGetValue (MD5.Sum (coverurl), out cover)) {
 				
 				cover = new AssetRef ();
 				cover.WebPath = coverurl;
@@ -597,6 +603,8 @@ namespace CloudQuiz {
 			_isDownloadedCached = false;
 			_downloading = false;
 			_isdeleting = false;
+			_bytesTotal = 0;
+			_trueBytesDownloaded = 0;
 		}
 
 		protected IEnumerator DownloadEpisodeJSON() {
@@ -623,7 +631,7 @@ namespace CloudQuiz {
 				episodeStr = PlayerPrefs.GetString (EpisodePPKey);
 			} else {
 				episodeStr = www.text;
-				Debug.Log("Episode JSON downloaded " + episodeInfo.Name.Values.GetEnumerator().Current);
+				Debug.Log("Episode JSON downloaded " + episodeInfo.Name.Values.FirstOrDefault ());
 			}
 				
 			ep = Episode.FromJSON (JSON.Parse (episodeStr));
@@ -785,12 +793,14 @@ namespace CloudQuiz {
 					if (Client.OnLieFi != null) {
 						Client.OnLieFi ();
 					}
+					head.Dispose ();
 
 					continue;
 				}
 
 				_bytesTotal += int.Parse (head.GetResponseHeader ("Content-Length"));
 				Debug.Log (head.GetResponseHeader ("Content-Length"));
+				head.Dispose ();
 				postDownloadList.AddLast (url0);
 				break;
 			}
@@ -943,6 +953,7 @@ namespace CloudQuiz {
 					if (Client.OnLieFi != null) {
 						Client.OnLieFi ();
 					}
+					_lastWebRequest.Dispose ();
 
 					continue;
 				}
@@ -962,6 +973,7 @@ namespace CloudQuiz {
 				assets.Refs [md5].Save (_lastWebRequest.downloadHandler.data);
 
 				_trueBytesDownloaded += (int)_lastWebRequest.downloadedBytes;
+				_lastWebRequest.Dispose ();
 				break;
 			}
 

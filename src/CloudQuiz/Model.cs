@@ -230,7 +230,7 @@ namespace CloudQuiz{
               }
               // Reaction assets count separately from the answer's own asset, so one answer can
               // add up to 2 to the total.
-              if (a.ReactionAsset.Type == "image" || a.ReactionAsset.Type == "audio") {
+              if (a.ReactionAsset != null && (a.ReactionAsset.Type == "image" || a.ReactionAsset.Type == "audio")) {
                 total += 1;
                 if (AssetRef.IsDownloadedByURL (a.ReactionAsset.Value)) {
                   ret += 1;

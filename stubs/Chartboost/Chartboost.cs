@@ -15,7 +15,6 @@ namespace ChartboostSDK
 
     public static class Chartboost
     {
-        public static event Action<CBLocation> didCacheInterstitial;
         public static event Action<CBLocation> didDisplayInterstitial;
         public static event Action<CBLocation> didCloseInterstitial;
         public static event Action<CBLocation> didDismissInterstitial;

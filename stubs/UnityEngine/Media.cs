@@ -114,6 +114,7 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         public T LoadAsset<T>(string name) where T : Object { return null; }
+        public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
     }
 
     public class CanvasGroup : Behaviour
