@@ -233,7 +233,8 @@ public class G10_Continue
             Assert.NotNull(Line(shown, "EndText", "Pedro went home alone."));
             Assert.NotNull(Line(shown, "EndPicture", "picture"));
         }
-        using (var h = AtQuestion())
+        foreach (var data in new[] { WithEpisode(), WithBareEpisode() })
+        using (var h = AtQuestion(data))
         {
             h.Answer("lovely");
             var shown = h.Show("tap Confirm", "wait 1", "tap Continue", "wait 3");
@@ -261,18 +262,6 @@ public class G10_Continue
             Assert.Equal(2, shown.Count(l => l.Contains("Heart") && l.Contains("animation Dying")));
             shown = h.Show("tap Continue", "wait 0.5");
             Assert.NotNull(Line(shown, "EndText", "Pedro went home alone."));
-            Assert.Null(Line(shown, "EndPicture"));
-        }
-        using (var h = AtQuestion(WithBareEpisode()))
-        {
-            h.Answer("lovely");
-            h.Do("tap Confirm", "wait 1", "tap Continue", "wait 3");
-            h.WaitFor("StoryForward");
-            h.Do("tap StoryForward");
-            h.WaitFor("Game", "state IdleQuestion");
-            h.Answer("same dish");
-            var shown = h.Show("tap Confirm", "wait 1", "tap Continue", "wait 0.5");
-            Assert.NotNull(Line(shown, "EndText", "Pedro asks for a second date!"));
             Assert.Null(Line(shown, "EndPicture"));
         }
     }
