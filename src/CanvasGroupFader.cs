@@ -40,7 +40,7 @@ public class CanvasGroupFader : MonoBehaviour
             to = Min;
         }
 
-        LTDescr t = LeanTween.value(gameObject, UpdaterFloat, from, to, Duration).setOnComplete(() => {
+        LeanTween.value(gameObject, UpdaterFloat, from, to, Duration).setOnComplete(() => {
             // kind of a hack since we can't tell how many "in progress" tweens we have going
             // with leantween; we can tell by having to ask for the LTDescr if it has completed, though.
             // we could use a system of having all related tweens have the same identifier (other than -1),

@@ -37,9 +37,8 @@ public class DataService
             loadDB.Dispose();
             Debug.Log("Database written");
         }
-        string fullFilepath = dbPath;
-        _connection = new SQLite4Unity3d.SQLiteConnection(fullFilepath, SQLite4Unity3d.SQLiteOpenFlags.ReadWrite | SQLite4Unity3d.SQLiteOpenFlags.Create, false); // false storeDateTimeAsTicks
-        Debug.Log("Final PATH: " + fullFilepath);
+        _connection = new SQLite4Unity3d.SQLiteConnection(dbPath, SQLite4Unity3d.SQLiteOpenFlags.ReadWrite | SQLite4Unity3d.SQLiteOpenFlags.Create, false); // false storeDateTimeAsTicks
+        Debug.Log("Final PATH: " + dbPath);
     }
 
     public SQLite4Unity3d.SQLiteConnection Conn

@@ -104,9 +104,7 @@ public class QuizGameV2 : Yielder
 
     public void StoryForward()
     {
-        string a = "IdleStory";
-        bool test = animator.GetCurrentAnimatorStateInfo(0).IsName(a);
-        if (test)
+        if (animator.GetCurrentAnimatorStateInfo(0).IsName("IdleStory"))
         {
             var panel = player.NextPanel;
             if (panel == null)
@@ -248,9 +246,7 @@ public class QuizGameV2 : Yielder
 
     public void BtResponse()
     {
-        string a = "IdleResponse";
-        bool test = animator.GetCurrentAnimatorStateInfo(0).IsName(a);
-        if (!test)
+        if (!animator.GetCurrentAnimatorStateInfo(0).IsName("IdleResponse"))
         {
             return;
         }

@@ -321,8 +321,7 @@ public class QuizGameV3 : Yielder {
         Debug.Log(player.currentAnswerIndex);
 
         if(lastResponseTexture != null) {
-            var ltx = lastResponseTexture;
-            clearTextureStack.Push(ltx);
+            clearTextureStack.Push(lastResponseTexture);
         }
 
         lastResponseTexture = GetResponseTexture();
@@ -558,8 +557,7 @@ public class QuizGameV3 : Yielder {
         var question = episode.Questions[curPanel];
         var assetType = question.Answers[GUtil.GetLang()][player.currentAnswerIndex].ReactionAsset;
         if(assetType == null) return null;
-        var texRef = assetType.Value;
-        var assetRef = Client.GetAssetRefByURL(texRef);
+        var assetRef = Client.GetAssetRefByURL(assetType.Value);
         if(assetRef == null) return null;
 
         var bytes = File.ReadAllBytes(assetRef.HDPath);
@@ -571,8 +569,7 @@ public class QuizGameV3 : Yielder {
     public Texture2D GetGameOverTexture() {
         var ga = episode.GetGameOverTextureAsset(GUtil.GetLang());
         if(ga == null) return null;
-        var gaT = ga.Value;
-        var assetRef = Client.GetAssetRefByURL(gaT);
+        var assetRef = Client.GetAssetRefByURL(ga.Value);
         if(assetRef == null) return null;
         var bytes = File.ReadAllBytes(assetRef.HDPath);
         var tex = new Texture2D(2, 2);
@@ -583,8 +580,7 @@ public class QuizGameV3 : Yielder {
     public Texture2D GetVictoryTexture() {
         var ga = episode.GetVictoryTextureAsset(GUtil.GetLang());
         if(ga == null) return null;
-        var gaT = ga.Value;
-        var assetRef = Client.GetAssetRefByURL(gaT);
+        var assetRef = Client.GetAssetRefByURL(ga.Value);
         if(assetRef == null) return null;
         var bytes = File.ReadAllBytes(assetRef.HDPath);
         var tex = new Texture2D(2, 2);
@@ -668,7 +664,7 @@ public class QuizGameV3 : Yielder {
                     float tX = tex.width;
                     float tY = tex.height;
 
-                    var nImg = (GameObject)Instantiate(imageTemplate.gameObject, 
+                    var nImg = Instantiate(imageTemplate.gameObject, 
                         imageTemplate.transform.position, imageTemplate.transform.rotation);
                     nImg.SetActive(true);
                     nImg.transform.SetParent(imageTemplate.transform.parent);
@@ -720,7 +716,7 @@ public class QuizGameV3 : Yielder {
                     currentPanelObjects.Add(aclip);
                 }
             } else if(qAssets[i].Type == "text") {
-                var nTxt = (GameObject)Instantiate(textTemplate.gameObject, 
+                var nTxt = Instantiate(textTemplate.gameObject, 
                     textTemplate.transform.position, textTemplate.transform.rotation);
 
                 nTxt.SetActive(true);

@@ -307,7 +307,7 @@ namespace CloudQuiz {
 			int n = arlist.Count ();
 
 			for (int i = 0; i < n; i++) {
-				AssetRef ar = (AssetRef)arlist.ElementAt (i);
+				AssetRef ar = arlist.ElementAt (i);
 				assetRefs.Refs.Add (ar.WebPathMD5, ar);
 			}
 
@@ -438,7 +438,7 @@ namespace CloudQuiz {
 				if (BytesTotal <= 0)
 					return 0f;
 
-				return (float)BytesDownloaded / (float)BytesTotal;
+				return (float)BytesDownloaded / BytesTotal;
 			}
 		}
 
