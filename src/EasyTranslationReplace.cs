@@ -43,22 +43,22 @@ public class EasyTranslationReplace : MonoBehaviour
     public void OnLangUpdateEvt(object sender, EventArgs e)
     {
         string txt = string.Empty;
-        string glang = GUtil.GetLang();
+        string lang = GUtil.GetLang();
 
         if (!string.IsNullOrEmpty(ServerSideKey))
         {
-            string txt2 = CloudQuiz.Client.GetText(ServerSideKey, glang, string.Empty);
+            string serverText = CloudQuiz.Client.GetText(ServerSideKey, lang, string.Empty);
 
-            if (txt2.Length > 0)
+            if (serverText.Length > 0)
             {
-                GetComponent<Text>().text = txt2;
+                GetComponent<Text>().text = serverText;
                 return;
             }
         }
 
         Items.Map(item =>
         {
-            if (item.Key == glang)
+            if (item.Key == lang)
             {
                 txt = item.Val;
             }

@@ -114,10 +114,10 @@ public class EpisodeScreenItem : ScreenItem
 
         if(episodeCoverCache.ContainsKey(this.workingEpisodeInfo.Id))
         {
-            byte[] bytess = episodeCoverCache[this.workingEpisodeInfo.Id];
+            byte[] coverBytes = episodeCoverCache[this.workingEpisodeInfo.Id];
 
             this.heroTex = new Texture2D(2, 2);
-            this.heroTex.LoadImage(bytess);
+            this.heroTex.LoadImage(coverBytes);
 
             this.imagePreview.texture = this.heroTex;
             this.imagePreview.SetAllDirty();
@@ -254,11 +254,11 @@ public class EpisodeScreenItem : ScreenItem
         }
         imgLock = true;
 
-        float dlded = 0f;
+        float imagesDownloaded = 0f;
 
-        print("Ep " + workingEpisodeId + " dlded: " + dlded);
+        print("Ep " + workingEpisodeId + " dlded: " + imagesDownloaded);
 
-        while (dlded < 1f)
+        while (imagesDownloaded < 1f)
         {
             if (workingEpisode == null)
             {
@@ -267,14 +267,14 @@ public class EpisodeScreenItem : ScreenItem
             }
             else
             {
-                float dldls = Mathf.Round(downloader.Downloaded * 100);
-                this.downloadingText.text = dldls + "%";
+                float downloadedPercent = Mathf.Round(downloader.Downloaded * 100);
+                this.downloadingText.text = downloadedPercent + "%";
 
-                dlded = workingEpisode.ImagesDownloadedPct;
+                imagesDownloaded = workingEpisode.ImagesDownloadedPct;
 
                 yield return new WaitForSeconds(0.5f);
 
-                print("Ep " + workingEpisodeId + " dlded: " + dlded);
+                print("Ep " + workingEpisodeId + " dlded: " + imagesDownloaded);
             }
 
             if (this.killRoutines == true)
@@ -294,7 +294,7 @@ public class EpisodeScreenItem : ScreenItem
 
     public void BtPlay()
     {
-        StartCoroutine(TestPlay());
+        StartCoroutine(PlayRoutine());
 
         if (GUtil.SoundOn)
         {
@@ -414,7 +414,7 @@ public class EpisodeScreenItem : ScreenItem
         }
     }
 
-    private IEnumerator TestPlay()
+    private IEnumerator PlayRoutine()
     {
         if (!canPl) yield break;
         canPl = false;

@@ -49,22 +49,22 @@ public class FeedbackScreenItem : ScreenItem
     {
         string email = "mystory@quizgame.example";
 
-        Dictionary<string, string> lss = new Dictionary<string, string>();
-        lss.Add("pt", "Descreva seu pior encontro...");
-        lss.Add("en", "Describe your worst date ever...");
-        lss.Add("es", "Describe tu peor cita..");
-        lss.Add("fr", "Décrivez votre pire rencard...");
-        string lsd = lss[GUtil.GetLang()];
+        Dictionary<string, string> descriptions = new Dictionary<string, string>();
+        descriptions.Add("pt", "Descreva seu pior encontro...");
+        descriptions.Add("en", "Describe your worst date ever...");
+        descriptions.Add("es", "Describe tu peor cita..");
+        descriptions.Add("fr", "Décrivez votre pire rencard...");
+        string description = descriptions[GUtil.GetLang()];
 
-        Dictionary<string, string> tts = new Dictionary<string, string>();
-        tts.Add("pt", "Meu pior encontro");
-        tts.Add("en", "My worst date");
-        tts.Add("es", "Mi peor cita");
-        tts.Add("fr", "Mon pire rencard");
-        string tstd = tts[GUtil.GetLang()];
+        Dictionary<string, string> titles = new Dictionary<string, string>();
+        titles.Add("pt", "Meu pior encontro");
+        titles.Add("en", "My worst date");
+        titles.Add("es", "Mi peor cita");
+        titles.Add("fr", "Mon pire rencard");
+        string title = titles[GUtil.GetLang()];
 
-        string subject = escapeURL("[C] " + tstd);
-        string body = escapeURL(lsd + "\n\n\n\n\n\n\n\n" + string.Format("V {0} | Lang: {1} ({2}) | D {3} | OS {4}",
+        string subject = escapeURL("[C] " + title);
+        string body = escapeURL(description + "\n\n\n\n\n\n\n\n" + string.Format("V {0} | Lang: {1} ({2}) | D {3} | OS {4}",
             Application.version, GUtil.GetLang(), Application.systemLanguage, SystemInfo.deviceModel, SystemInfo.operatingSystem
             ));
 
@@ -98,11 +98,11 @@ public class FeedbackScreenItem : ScreenItem
 
         UnityWebRequest wr = new UnityWebRequest(feedbackAddress, "POST");
         byte[] bodyRaw = Encoding.UTF8.GetBytes(json);
-        UploadHandlerRaw uH = new UploadHandlerRaw(bodyRaw);
-        uH.contentType = "application/json;charset=UTF-8";
+        UploadHandlerRaw uploadHandler = new UploadHandlerRaw(bodyRaw);
+        uploadHandler.contentType = "application/json;charset=UTF-8";
         wr.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         wr.SetRequestHeader("X-API-KEY", "YOUR_API_KEY");
-        wr.uploadHandler = uH;
+        wr.uploadHandler = uploadHandler;
 
         yield return wr.Send();
 
@@ -148,11 +148,11 @@ public class FeedbackScreenItem : ScreenItem
 
         sb.PlayEffect("click");
 
-        Rect rekt = TouchScreenKeyboard.area;
+        Rect keyboardArea = TouchScreenKeyboard.area;
 
-        root.anchoredPosition = new Vector2(rootPos.x, rootPos.y + rekt.max.y);
+        root.anchoredPosition = new Vector2(rootPos.x, rootPos.y + keyboardArea.max.y);
 
-        if (rekt.max.y < 1)
+        if (keyboardArea.max.y < 1)
         {
             root.anchoredPosition = new Vector2(rootPos.x, rootPos.y + lift);
         }

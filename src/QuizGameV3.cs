@@ -188,7 +188,7 @@ public class QuizGameV3 : Yielder {
                 }
 
                 Debug.Log("SETUP A QUESTION!");
-                answerButtons.Map(iii => iii.gameObject.SetActive(true));
+                answerButtons.Map(button => button.gameObject.SetActive(true));
                 animator.Play("StoryToQuestion");
                 player.currentAnswerIndex = -1;
                 answerGoButton.SetActive(false);
@@ -281,9 +281,9 @@ public class QuizGameV3 : Yielder {
                 }).setDelay(delay).setOnUpdateParam(currentPanelAnimatables[i]);
 
             if(currentPanelAudioClips.ContainsKey(currentPanelAnimatables[i]) && GUtil.SoundOn) {
-                var cc1 = currentPanelAudioClips[currentPanelAnimatables[i]];
+                var clip = currentPanelAudioClips[currentPanelAnimatables[i]];
                 Yield(delay, () => {
-                    soundBank.effectsSource[0].clip = cc1;
+                    soundBank.effectsSource[0].clip = clip;
                     soundBank.effectsSource[0].Play();
                     Debug.Log("PLAYED DYNAMIC EFFECT");
                 });
@@ -528,16 +528,16 @@ public class QuizGameV3 : Yielder {
         var curPanel = player.currentPanel;
         var question = episode.Questions[curPanel];
         var qAssets = question.Assets[GUtil.GetLang()];
-        var txt = string.Empty;
+        var url = string.Empty;
         for(int i = 0; i < qAssets.Length; i++) {
             if(qAssets[i].Type != "image") continue;
-            txt = qAssets[i].Value;
+            url = qAssets[i].Value;
             if(qAssets[i].IsKey) {
                 break;
             }
         }
-        if(txt.Length < 1) return null;
-        var assetRef = Client.GetAssetRefByURL(txt);
+        if(url.Length < 1) return null;
+        var assetRef = Client.GetAssetRefByURL(url);
         if(assetRef == null) return null;
 
         var bytes = File.ReadAllBytes(assetRef.HDPath);
@@ -555,9 +555,9 @@ public class QuizGameV3 : Yielder {
     public Texture2D GetResponseTexture() {
         var curPanel = player.currentPanel;
         var question = episode.Questions[curPanel];
-        var assetType = question.Answers[GUtil.GetLang()][player.currentAnswerIndex].ReactionAsset;
-        if(assetType == null) return null;
-        var assetRef = Client.GetAssetRefByURL(assetType.Value);
+        var reactionAsset = question.Answers[GUtil.GetLang()][player.currentAnswerIndex].ReactionAsset;
+        if(reactionAsset == null) return null;
+        var assetRef = Client.GetAssetRefByURL(reactionAsset.Value);
         if(assetRef == null) return null;
 
         var bytes = File.ReadAllBytes(assetRef.HDPath);

@@ -54,7 +54,7 @@ public class QuizMainMenu : Yielder
 
         ChartboostSDK.Chartboost.didCloseInterstitial +=ChartboostDidClose;
         ChartboostSDK.Chartboost.didDismissInterstitial +=ChartboostDidClose;
-        ChartboostSDK.Chartboost.didDisplayInterstitial +=ChartboostDidLoad;
+        ChartboostSDK.Chartboost.didDisplayInterstitial +=ChartboostDidDisplay;
 	}
 
 	public void RetryConnection()
@@ -65,7 +65,7 @@ public class QuizMainMenu : Yielder
 			GUtil.PersistentDataService);
 	}
 
-    public static void ChartboostDidLoad(ChartboostSDK.CBLocation location)
+    public static void ChartboostDidDisplay(ChartboostSDK.CBLocation location)
     {
         instance.soundBank.StopMusic();
     }
@@ -115,7 +115,7 @@ public class QuizMainMenu : Yielder
 	bool canPl = true;
 	public void BtPlay()
 	{
-		StartCoroutine(TestPlay());
+		StartCoroutine(PlayRoutine());
 	}
 
     public void Show()
@@ -137,7 +137,7 @@ public class QuizMainMenu : Yielder
         gameObject.SetActive(false);
     }
 
-	IEnumerator TestPlay()
+	IEnumerator PlayRoutine()
 	{
 		if (!canPl)
 			yield break;

@@ -17,7 +17,7 @@ public class RateUs : MonoBehaviour
         }
 	}
 
-    public void R8()
+    public void RefreshButton()
     {
         if (PlayerPrefs.GetInt("rated_us", 0) == 1 || GUtil.EpisodesPlayed < 1)
         {

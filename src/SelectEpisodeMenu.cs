@@ -72,11 +72,11 @@ public class SelectEpisodeMenu : Yielder
         // Clear old episadezes
         yield return null;
         canvasGroupAnimator.alpha = 0f;
-        foreach (var epsiore in episodeScreens)
+        foreach (var episodeScreen in episodeScreens)
         {
-            epsiore.Clear();
+            episodeScreen.Clear();
             yield return null;
-            Destroy(epsiore.gameObject);
+            Destroy(episodeScreen.gameObject);
         }
         episodeScreens.Clear();
 
@@ -113,7 +113,7 @@ public class SelectEpisodeMenu : Yielder
             feedbacker.GetComponent<RectTransform>().SetAsLastSibling();
         }
 
-        rateUs.R8();
+        rateUs.RefreshButton();
         yield return new WaitForSeconds(0.25f);
         LeanTween.alphaCanvas(canvasGroupAnimator, 1f, 0.5f);
 
@@ -123,9 +123,9 @@ public class SelectEpisodeMenu : Yielder
 
     public void Hide()
     {
-        foreach (var epsiode in episodeScreens)
+        foreach (var episodeScreen in episodeScreens)
         {
-            epsiode.Clear();
+            episodeScreen.Clear();
         }
         canvasGroupAnimator.alpha = 0f;
         gameObject.SetActive(false);

@@ -105,6 +105,6 @@ public class SoundBank : MonoBehaviour {
 
     public void StopEffects()
     {
-        effectsSource.Map(ii => ii.Stop());
+        effectsSource.Map(source => source.Stop());
     }
 }

@@ -946,14 +946,14 @@ namespace CloudQuiz {
 			activeDownloaders++;
 
 			while (true) {
-				UnityWebRequest _lastWebRequest = UnityWebRequest.Get(Client.URLBase + "/" + GUtil.GetRightImageResURL (url0));
-				yield return _lastWebRequest.Send();
+				UnityWebRequest request = UnityWebRequest.Get(Client.URLBase + "/" + GUtil.GetRightImageResURL (url0));
+				yield return request.Send();
 
-				if (!string.IsNullOrEmpty (_lastWebRequest.error)) {
+				if (!string.IsNullOrEmpty (request.error)) {
 					if (Client.OnLieFi != null) {
 						Client.OnLieFi ();
 					}
-					_lastWebRequest.Dispose ();
+					request.Dispose ();
 
 					continue;
 				}
@@ -970,10 +970,10 @@ namespace CloudQuiz {
 					yield return new WaitForSeconds (0.1f);
 				}
 
-				assets.Refs [md5].Save (_lastWebRequest.downloadHandler.data);
+				assets.Refs [md5].Save (request.downloadHandler.data);
 
-				_trueBytesDownloaded += (int)_lastWebRequest.downloadedBytes;
-				_lastWebRequest.Dispose ();
+				_trueBytesDownloaded += (int)request.downloadedBytes;
+				request.Dispose ();
 				break;
 			}
 
